@@ -20,8 +20,7 @@ public class PelsaNexTests : IDisposable
 
     public void Dispose()
     {
-        Object.Destroy(manager);
-        foreach (Object gameObject in Resources.FindObjectsOfTypeAll(typeof(GameObject))) Object.Destroy(gameObject);
+        foreach (Object built in Resources.FindObjectsOfTypeAll(typeof(Object))) Object.Destroy(built);
     }
 
     private string Frame()
