@@ -113,8 +113,7 @@ public sealed class PelsaNex : BaseUnityPlugin
         if (startup == null && startupType != null && Time.unscaledTime >= nextSearch)
         {
             nextSearch = Time.unscaledTime + 2f;
-            Object[] all = Resources.FindObjectsOfTypeAll(startupType);
-            foreach (Object candidate in all)
+            foreach (Object candidate in Resources.FindObjectsOfTypeAll(startupType))
             {
                 Component component = candidate as Component;
                 // FindObjectsOfTypeAll also returns prefabs and assets that are not in a loaded
